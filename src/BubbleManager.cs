@@ -132,7 +132,7 @@ public class BubbleManager : MonoBehaviour
         _compressorLevel = 0;
 
         Levels.Instance.Load();
-        int level = Random.Range(0, Levels.Instance.Count - 1);
+        int level = Random.Range(0, Levels.Instance.Count);
         LevelData data = Levels.Instance.GetLevel(level);
         _grid.Reset();
 

@@ -1,0 +1,6 @@
+// A touch position in screen pixels.
+public class Finger
+{
+    public float x;
+    public float y;
+}
