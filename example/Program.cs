@@ -55,7 +55,7 @@ public static class Host
                 Input.keys.Add(KeyCode.Escape);
                 break;
             case "wait":
-                frames = (int)(float.Parse(words[1]) * 60f);
+                frames = (int)MathF.Round(float.Parse(words[1]) * 60f);
                 break;
         }
         for (int i = 0; i < frames; i++) Player.Frame();
@@ -82,7 +82,7 @@ public static class Host
         Button("more", _ => gm.More());
         CloudControl cloud = new GameObject("cloud").AddComponent<CloudControl>();
         cloud.basePos = new Vector3(-200f, 200f);
-        cloud.moveToPos = new Vector3(200f, 200f);
+        cloud.moveToPos = new Vector3(203f, 200f);
         cloud.transform.position = cloud.basePos;
     }
 
@@ -115,45 +115,52 @@ public static class Host
         bm.hudText = hud.AddComponent<HUDText>();
         bm.levelDisplay = Label("levelDisplay");
 
-        bm.lvlFinish = Panel("finish");
-        bm.star = Panel("star");
-        bm.header = Label("header");
-        bm.scoreLabel = Label("scoreLabel");
-        bm.scorePlus = Label("scorePlus");
-        bm.lvlUpDown = Label("lvlUpDown");
-        bm.lvlLabel = Label("newLevel");
-        UILabel hint = Label("hint");
+        GameObject finish = bm.lvlFinish = Panel("finish");
+        bm.star = Panel("star", finish);
+        bm.header = Label("header", finish);
+        bm.scoreLabel = Label("scoreLabel", finish);
+        bm.scorePlus = Label("scorePlus", finish);
+        bm.lvlUpDown = Label("lvlUpDown", finish);
+        bm.lvlLabel = Label("newLevel", finish);
+        UILabel hint = Label("hint", finish);
         TweenColor hintTween = hint.gameObject.AddComponent<TweenColor>();
         hintTween.onFinished = () => gm.TweenHack(hintTween, hint);
-        bm.play = bm.lvlFinish.AddComponent<UIPlayTween>();
+        bm.play = finish.AddComponent<UIPlayTween>();
         bm.play.tweenTarget = hint.gameObject;
         Button("continue", button =>
         {
             bm.LoadNextLevel();
-            tweens.Control(bm.lvlFinish, button.GetComponent<UIButton>());
-        });
+            tweens.Control(finish, button.GetComponent<UIButton>());
+        }, finish);
 
-        bm.pauseMenu = Panel("pause");
-        Button("resume", _ => gm.Unpause(bm.pauseMenu));
-        Button("menu", _ => gm.Menu());
-        Button("back", _ => gm.Back());
+        GameObject pause = bm.pauseMenu = Panel("pause");
+        Button("resume", _ => gm.Unpause(pause), pause);
+        Button("menu", _ => gm.Menu(), pause);
+        Button("back", _ => gm.Back(), pause);
     }
 
-    static GameObject Panel(string name)
+    static GameObject Make(string name, GameObject parent)
     {
-        GameObject panel = new GameObject(name);
+        GameObject go = new GameObject(name);
+        if (parent != null) go.transform.parent = parent.transform;
+        return go;
+    }
+
+    static GameObject Panel(string name, GameObject parent = null)
+    {
+        GameObject panel = Make(name, parent);
         panel.SetActive(false);
         return panel;
     }
 
-    static UILabel Label(string name)
+    static UILabel Label(string name, GameObject parent = null)
     {
-        return new GameObject(name).AddComponent<UILabel>();
+        return Make(name, parent).AddComponent<UILabel>();
     }
 
-    static GameObject Button(string name, Action<GameObject> onClick)
+    static GameObject Button(string name, Action<GameObject> onClick, GameObject parent = null)
     {
-        GameObject button = new GameObject(name);
+        GameObject button = Make(name, parent);
         button.AddComponent<UIButton>();
         UIEventListener.Get(button).onClick = onClick;
         return button;
@@ -163,7 +170,7 @@ public static class Host
     // shooter and next bubble, score, cannon angle, cloud and compressor.
     public static string Screen()
     {
-        List<GameObject> active = Player.objects.FindAll(o => o.activeSelf);
+        List<GameObject> active = Player.objects.FindAll(o => o.activeInHierarchy);
         string text = "scene " + Application.loadedLevel + "  time " + Time.timeScale;
         foreach (GameObject o in active)
         {

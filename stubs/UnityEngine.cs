@@ -40,6 +40,7 @@ namespace UnityEngine
         internal List<Component> components = new List<Component>();
         public Transform transform;
         public bool activeSelf { get; private set; } = true;
+        public bool activeInHierarchy { get { return activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 
         public GameObject(string name)
         {
@@ -67,7 +68,7 @@ namespace UnityEngine
 
         public static GameObject Find(string name)
         {
-            return Player.objects.Find(o => o.activeSelf && !o.destroyed && o.name == name);
+            return Player.objects.Find(o => o.activeInHierarchy && !o.destroyed && o.name == name);
         }
     }
 
@@ -87,6 +88,7 @@ namespace UnityEngine
 
     public class Transform : Component
     {
+        public Transform parent;
         public Vector3 position;
         public Vector3 localScale = new Vector3(1f, 1f, 1f);
         public Quaternion rotation = Quaternion.identity;
@@ -281,9 +283,9 @@ namespace UnityEngine
             Input.keys.Clear();
         }
 
-        static IEnumerable<Component> Live() { return objects.Where(o => o.activeSelf).SelectMany(o => o.components); }
+        static IEnumerable<Component> Live() { return objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components); }
 
-        static bool Alive(Component c) { return !c.destroyed && !c.gameObject.destroyed && c.gameObject.activeSelf; }
+        static bool Alive(Component c) { return !c.destroyed && !c.gameObject.destroyed && c.gameObject.activeInHierarchy; }
 
         internal static void Run(MonoBehaviour owner, IEnumerator body)
         {
