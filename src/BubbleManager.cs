@@ -277,6 +277,7 @@ public class BubbleManager : MonoBehaviour
         {
             Debug.Log("lose 1");
             loseCallback();
+            _fired = false;
             return;
         }
 
@@ -630,7 +631,8 @@ public class BubbleManager : MonoBehaviour
                 
                 Debug.Log("lose 2");
                 loseCallback();
-                return new ParkingStateInfo(final, x, y, dx, dy);
+                _fired = false;
+                return new ParkingStateInfo(false, x, y, dx, dy);
             }
 
             // If the snapped cell is already occupied, the bubble walks back along its path two

@@ -189,10 +189,10 @@ public class JobTests
         Assert.Equal(158, PlayerPrefs.GetInt("score"));
     }
 
-    string ShootUntilTheLevelEnds(string at)
+    string ShootUntilTheLevelEnds(params string[] at)
     {
         string screen = "";
-        for (int i = 0; i < 20 && !screen.Contains("finish"); i++) screen = Shoot(at);
+        for (int i = 0; i < 20 && !screen.Contains("finish"); i++) screen = Shoot(at[i % at.Length]);
         return screen;
     }
 
@@ -204,10 +204,22 @@ public class JobTests
         Play("11223344");
         string screen = ShootUntilTheLevelEnds(Up);
         Assert.Contains("lose 2", console.ToString());
+        // The shot that loses is not parked behind the finish panel.
+        Assert.DoesNotContain("stickClip", console.ToString().Split("lose 2")[1]);
         Assert.Contains("shown: finish char0", screen);
         Assert.Contains("header: Level Failed\nscoreLabel: Score 100\nscorePlus: -12\nlvlUpDown: Level down to\nnewLevel: 1", screen);
         Assert.Equal(88, PlayerPrefs.GetInt("score"));
         Assert.Equal(1, PlayerPrefs.GetInt("lvl"));
+    }
+
+    // Shots up and up-left in turn: one lands on a bubble, walks back into the last row and loses as it parks.
+    [Fact]
+    public void G8_ShotWalkedBackIntoTheLastRowLosesWithoutParking()
+    {
+        Play("12341234");
+        Assert.Contains("Level Failed", ShootUntilTheLevelEnds(Up, UpLeft));
+        Assert.Contains("lose 1", console.ToString());
+        Assert.DoesNotContain("stickClip", console.ToString().Split("lose 1")[1]);
     }
 
     // The last level of the file: a pick from Count - 1 levels never laid it.
