@@ -36,7 +36,7 @@ public class GUIManager : MonoBehaviour
 			// Assigning replaces the handler, so repeating this every frame never stacks calls.
 			UIEventListener.Get(buttons).onClick = Unlocked;
 		}
-		if(Input.GetKey(KeyCode.Escape))
+		if(Input.GetKeyDown(KeyCode.Escape))
 		{
 			quitBtn.SendMessage("OnClick");
 		}
