@@ -277,7 +277,6 @@ public class BubbleManager : MonoBehaviour
         {
             Debug.Log("lose 1");
             loseCallback();
-            _fired = false;
             return;
         }
 
@@ -631,7 +630,6 @@ public class BubbleManager : MonoBehaviour
                 
                 Debug.Log("lose 2");
                 loseCallback();
-                _fired = false;
                 return new ParkingStateInfo(false, x, y, dx, dy);
             }
 
@@ -788,6 +786,7 @@ public class BubbleManager : MonoBehaviour
         rateCount = PlayerPrefs.GetInt("rate");
         AudioManager.Instance.Play(loseClip);
         lose = true;
+        _fired = false;
         lvlFinish.SetActive(true);
         star.SetActive(false);
         play.Play(true);
