@@ -124,9 +124,9 @@ public class BubbleManager : MonoBehaviour
         // Width is one diameter per column. Height stacks hexagonal rows sqrt(3)*radius apart,
         // plus one diameter for the half bubbles at top and bottom. With radius 10, 8 columns and
         // 10 rows the rect is 160 wide and about 175.9 high, centred on the origin.
-        float r = G.cols * G.radius * 2f;
-        float b = Mathf.Sqrt(3) * (G.rows - 1) * G.radius + 2f * G.radius;
-        _boundRect = new LBRect(-r / 2f, -b / 2f, r, b);
+        float width = G.cols * G.radius * 2f;
+        float height = Mathf.Sqrt(3) * (G.rows - 1) * G.radius + 2f * G.radius;
+        _boundRect = new LBRect(-width / 2f, -height / 2f, width, height);
         iTween.Stop(compressor);
         compressor.transform.position = new Vector3(0f, _boundRect.top + 30f, -1);
         _compressorLevel = 0;
