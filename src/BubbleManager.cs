@@ -404,8 +404,7 @@ public class BubbleManager : MonoBehaviour
     // breadth-first-search, find chain bubbles:
     List<Index> GetChain(Index startIndex)
     {
-        Bubble bubble = _shooter;
-        Bubble.Type type = bubble.type;
+        Bubble.Type type = _shooter.type;
         List<Index> chain = new List<Index>();
 
         ClearVisitedList();
