@@ -31,10 +31,10 @@ public class GUIManager : MonoBehaviour
 	{
 		lvlLabel.text = "Level " + lvl.ToString();
 
-		foreach(GameObject buttons in btnList)
+		foreach(GameObject button in btnList)
 		{
 			// Assigning replaces the handler, so repeating this every frame never stacks calls.
-			UIEventListener.Get(buttons).onClick = Unlocked;
+			UIEventListener.Get(button).onClick = Unlocked;
 		}
 		if(Input.GetKeyDown(KeyCode.Escape))
 		{
