@@ -101,16 +101,16 @@ public class GUIManager : MonoBehaviour
 		obj.PlayForward();
 		
 		
-		switch(value)
+		switch(hintIndex)
 		{
 		case 0:
 			label.text = "Tap to continue";
-			value++;
+			hintIndex++;
 			break;
 			
 		case 1:
 			label.text = "Back key to exit";
-			value = 0;
+			hintIndex = 0;
 			break;
 		}
 	}
@@ -144,6 +144,6 @@ public class GUIManager : MonoBehaviour
 	//INVISIBLE
 	int showLevel;
 	string showLevelKey = "showLevel";
-	int value;
+	int hintIndex;
 	List<string> unlockedList = new List<string>();
 }
